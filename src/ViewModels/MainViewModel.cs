@@ -2461,7 +2461,7 @@ namespace MelvaRa.ViewModels
         {
             try
             {
-                SavePluginData(plugin.Name, plugin.AvailProductExternalVersion, true.ToString(),
+                RegistryData.SavePluginData(plugin.Name, plugin.AvailProductExternalVersion, true.ToString(),
                     plugin.CanAddToRibbon.ToString());
             }
             catch

@@ -12,7 +12,7 @@ namespace MelvaRa.Helpers
     /// <summary>
     /// Дополнительные инструменты для работы с сетью
     /// </summary>
-    public static class Web
+    public static class WebUtils
     {
         /// <summary>
         /// Проверка доступа к интернету
