@@ -21,7 +21,7 @@ public static class Langs
     /// "en-US" needs a matching case in GetLangValue. "ru-RU" and "en-US" are reached through the
     /// fallback there. Matching is exact and case-sensitive, so "ru-ru" would not match.
     /// </summary>
-    private static readonly string[] AllowedLanguages =
+    public static readonly string[] AllowedLanguages =
     {
         "ru-RU", "uk-UA", "en-US", "de-DE", "es-ES", "zh-CN", "fr-FR", "pt-BR", "uz-Latn-UZ"
     };
