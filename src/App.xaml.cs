@@ -118,6 +118,8 @@ namespace MelvaRa
                         Environment.GetFolderPath(
                             args.Contains("-p") ? Environment.SpecialFolder.ProgramFiles : Environment.SpecialFolder.ApplicationData);
                     vm.InstallationFolder = Path.Combine(vm.InstallationParentFolder, "LanleTro");
+                    SupportedProducts.SupportProductInteraction.ExtensionsDirectory =
+                        Path.Combine(vm.InstallationFolder, "Extensions");
                     await vm.GoToInstallation(false);
                 }
             }

@@ -1,17 +1,50 @@
 namespace SupportedProducts
 {
-    using System;
+    using System.Collections.Generic;
+    using System.Diagnostics;
+    using System.Linq;
 
-    /// <summary>Running products</summary>
+    /// <summary>Which supported products are running now</summary>
     public class DependencyAppsWorkStatus
     {
-        /// <summary>True - a product runs</summary>
-        public bool IsAnyOpen { get; private set; }
+        /// <summary>Process names of the products</summary>
+        private static readonly Dictionary<string, string> ProductProcesses = new Dictionary<string, string>
+        {
+            { "acad", "AutoCAD" },
+            { "Revit", "Revit" },
+            { "Renga", "Renga" },
+            { "nCad", "nanoCAD" }
+        };
 
-        /// <summary>Reads the running products</summary>
-        public static DependencyAppsWorkStatus GetInfo() => throw new NotImplementedException("Supported products: find, connect and watch AutoCAD, Revit, Renga and nanoCAD");
+        private readonly List<string> _names;
 
-        /// <summary>Names of the running products</summary>
-        public string GetNames() => throw new NotImplementedException("Supported products: find, connect and watch AutoCAD, Revit, Renga and nanoCAD");
+        private DependencyAppsWorkStatus(List<string> names)
+        {
+            _names = names;
+        }
+
+        /// <summary>True - a product is running</summary>
+        public bool IsAnyOpen => _names.Count > 0;
+
+        /// <summary>Looks for the products' processes</summary>
+        public static DependencyAppsWorkStatus GetInfo()
+        {
+            return new DependencyAppsWorkStatus(ProductProcesses
+                .Where(p => IsRunning(p.Key))
+                .Select(p => p.Value)
+                .ToList());
+        }
+
+        /// <summary>Names of the running products, joined</summary>
+        public string GetNames() => string.Join(", ", _names);
+
+        private static bool IsRunning(string processName)
+        {
+            var processes = Process.GetProcessesByName(processName);
+            foreach (var process in processes)
+                process.Dispose();
+
+            return processes.Length > 0;
+        }
     }
 }

@@ -1,18 +1,25 @@
 namespace SupportedProducts.Products
 {
-    using System;
+    using System.IO;
 
-    /// <summary>Installed version of the product</summary>
-    public class NanocadProduct
+    /// <summary>
+    /// An installed nanoCAD: the same kind of application key as AutoCAD, under nanoCAD's key of the
+    /// current user
+    /// </summary>
+    public class NanocadProduct : AutocadProduct
     {
-        /// <summary>External version</summary>
-        public string ExternalVersion { get; set; }
+        /// <summary>LanleTro's loader for nanoCAD in the installation folder</summary>
+        public new const string LoaderFileName = "LanleTro.nanoCAD.dll";
 
-        /// <summary>True - LanleTro is connected</summary>
-        public bool IsConnected
+        /// <summary>Initializes a new instance of the <see cref="NanocadProduct"/> class.</summary>
+        /// <param name="externalVersion">External version (such as "23.0")</param>
+        /// <param name="productKey">The product's key, such as SOFTWARE\Nanosoft\nanoCAD x64\23.0</param>
+        public NanocadProduct(string externalVersion, string productKey)
+            : base(externalVersion, productKey)
         {
-            get => throw new NotImplementedException("Supported products: find, connect and watch AutoCAD, Revit, Renga and nanoCAD");
-            set => throw new NotImplementedException("Supported products: find, connect and watch AutoCAD, Revit, Renga and nanoCAD");
         }
+
+        /// <inheritdoc />
+        protected override string Loader => Path.Combine(InstallationFolder, LoaderFileName);
     }
 }
