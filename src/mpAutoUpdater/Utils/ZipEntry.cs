@@ -1,20 +1,30 @@
 namespace mpAutoUpdater.Utils
 {
     using System;
+    using System.IO.Compression;
 
-    /// <summary>Zip archive entry</summary>
+    /// <summary>Entry of a zip archive</summary>
     public class ZipEntry
     {
-        /// <summary>Path in the archive</summary>
-        public string FullName { get; set; }
+        /// <summary>Initializes a new instance of the <see cref="ZipEntry"/> class.</summary>
+        /// <param name="archiveEntry">Entry of the archive</param>
+        internal ZipEntry(ZipArchiveEntry archiveEntry)
+        {
+            ArchiveEntry = archiveEntry;
+        }
 
-        /// <summary>File name</summary>
-        public string Name { get; set; }
+        /// <summary>Path inside the archive</summary>
+        public string FullName => ArchiveEntry.FullName;
 
-        /// <summary>True - a folder</summary>
-        public bool IsDirectory { get; set; }
+        /// <summary>File name; empty for a folder</summary>
+        public string Name => ArchiveEntry.Name;
 
-        /// <summary>Last write time</summary>
-        public DateTime LastWriteTime { get; set; }
+        /// <summary>True - the entry is a folder</summary>
+        public bool IsDirectory => FullName.EndsWith("/") || FullName.EndsWith("\\");
+
+        /// <summary>Last write time of the file</summary>
+        public DateTime LastWriteTime => ArchiveEntry.LastWriteTime.DateTime;
+
+        internal ZipArchiveEntry ArchiveEntry { get; }
     }
 }
