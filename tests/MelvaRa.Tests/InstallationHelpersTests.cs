@@ -50,12 +50,13 @@ namespace MelvaRa.Tests
         [Fact]
         public void RegistryMoveHelper_MovesOldKeyOrChangesNothing()
         {
-            try
+            using (var scope = new TestScope())
             {
+                scope.Key(Registry.CurrentUser, @"Software\LanleTro");
                 RegistryMoveHelper.Move();
                 Assert.Null(Registry.CurrentUser.OpenSubKey(@"Software\LanleTro"));
 
-                using (var oldKey = Registry.CurrentUser.CreateSubKey("LanleTro"))
+                using (var oldKey = scope.CreateKey(Registry.CurrentUser, "LanleTro"))
                 {
                     oldKey.SetValue("TopDir", @"C:\LanleTro");
                     using (var updater = oldKey.CreateSubKey("AutoUpdater"))
@@ -71,11 +72,6 @@ namespace MelvaRa.Tests
                     using (var updater = key.OpenSubKey("AutoUpdater"))
                         Assert.Equal(3, updater.GetValue("UpdateCheckTime"));
                 }
-            }
-            finally
-            {
-                Registry.CurrentUser.DeleteSubKeyTree("LanleTro", false);
-                Registry.CurrentUser.DeleteSubKeyTree(@"Software\LanleTro", false);
             }
         }
 

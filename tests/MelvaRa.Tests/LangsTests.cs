@@ -9,10 +9,11 @@ namespace MelvaRa.Tests
         [Fact]
         public void InitLang_TakesSavedLanguage_AndIgnoresOneOutsideTheList()
         {
-            using (var key = Registry.CurrentUser.CreateSubKey(@"Software\LanleTro"))
-                key.SetValue("CurrentLanguage", "de-DE");
-            try
+            using (var scope = new TestScope())
             {
+                using (var key = scope.CreateKey(Registry.CurrentUser, @"Software\LanleTro"))
+                    key.SetValue("CurrentLanguage", "de-DE");
+
                 Langs.InitLang();
                 Assert.Equal("de-DE", Langs.LangName);
 
@@ -20,11 +21,7 @@ namespace MelvaRa.Tests
                     key.SetValue("CurrentLanguage", "xx-XX");
                 Langs.InitLang();
                 Assert.NotEqual("xx-XX", Langs.LangName);
-                Assert.Contains(Langs.LangName, new[] { "ru-RU", "uk-UA", "en-US", "de-DE", "es-ES", "zh-CN", "fr-FR", "pt-BR", "uz-Latn-UZ" });
-            }
-            finally
-            {
-                Registry.CurrentUser.DeleteSubKeyTree(@"Software\LanleTro", false);
+                Assert.Contains(Langs.LangName, Langs.AllowedLanguages);
                 Langs.LangName = null;
             }
         }

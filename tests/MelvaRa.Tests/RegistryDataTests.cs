@@ -12,8 +12,9 @@ namespace MelvaRa.Tests
         [Fact]
         public void SavePluginData_WritesUnderExternalVersionOrPluginKey()
         {
-            try
+            using (var scope = new TestScope())
             {
+                scope.Key(Registry.CurrentUser, PluginsKey);
                 RegistryData.SavePluginData("mpTestPlugin", "2024", "True", null);
                 RegistryData.SavePluginData("mpTestPlugin2", string.Empty, "False", "True");
 
@@ -29,10 +30,6 @@ namespace MelvaRa.Tests
                     Assert.Equal("True", key.GetValue("CanAddToRibbon"));
                     Assert.Empty(key.GetSubKeyNames());
                 }
-            }
-            finally
-            {
-                Registry.CurrentUser.DeleteSubKeyTree(@"Software\LanleTro", false);
             }
         }
     }

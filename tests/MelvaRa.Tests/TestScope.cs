@@ -15,6 +15,13 @@ namespace MelvaRa.Tests
 
         public RegistryKey CreateKey(RegistryKey hive, string path)
         {
+            Key(hive, path);
+            return hive.CreateSubKey(path);
+        }
+
+        /// <summary>Marks a registry key that the code under test creates</summary>
+        public void Key(RegistryKey hive, string path)
+        {
             var parts = path.Split('\\');
             for (var i = 1; i <= parts.Length; i++)
             {
@@ -28,8 +35,6 @@ namespace MelvaRa.Tests
                 _cleanUps.Add(() => hive.DeleteSubKeyTree(ancestor, false));
                 break;
             }
-
-            return hive.CreateSubKey(path);
         }
 
         /// <summary>Marks a folder that the code under test creates</summary>
