@@ -42,9 +42,12 @@ namespace SupportedProducts
             foreach (var entry in SubKeys(UninstallKey))
             {
                 var entryKey = $@"{UninstallKey}\{entry}";
+                if (!GetValue(entryKey, "DisplayName").StartsWith("Renga"))
+                    continue;
+
                 var version = Regex.Match(GetValue(entryKey, "DisplayVersion"), @"^\d+\.\d+");
                 var folder = GetValue(entryKey, "InstallLocation");
-                if (GetValue(entryKey, "DisplayName").StartsWith("Renga") && version.Success && folder.Length > 0)
+                if (version.Success && folder.Length > 0)
                     Renga.Add(new RengaProduct(version.Value, folder));
             }
         }
