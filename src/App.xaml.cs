@@ -80,6 +80,7 @@ namespace MelvaRa
 
         private static async Task SilentMode(string[] args)
         {
+            var exitCode = 1;
             try
             {
                 var mainWindow = new MainWindow();
@@ -122,6 +123,10 @@ namespace MelvaRa
                         Path.Combine(vm.InstallationFolder, "Extensions");
                     await vm.GoToInstallation(false);
                 }
+
+                // The run succeeded only when LanleTro was registered and no step failed.
+                if (vm.RegistrationSuccess == Visibility.Visible && vm.HasInstallationErrors != Visibility.Visible)
+                    exitCode = 0;
             }
             catch (Exception e)
             {
@@ -130,8 +135,8 @@ namespace MelvaRa
             finally
             {
                 // Ends the process once the silent run is over, whether it succeeded or threw, so
-                // the window is never left waiting for input.
-                Environment.Exit(1);
+                // the window is never left waiting for input: 0 on success, 1 on failure.
+                Environment.Exit(exitCode);
             }
         }
 

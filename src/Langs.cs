@@ -994,7 +994,8 @@ public static class Langs
 
         // A language saved under HKCU\Software\LanleTro takes priority over the system language. If
         // the key is absent, the check falls through to the Windows culture.
-        if (Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\LanleTro") is { } mpRegKey)
+        using var mpRegKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\LanleTro");
+        if (mpRegKey != null)
         {
             // A missing value defaults to an empty string, which is not in AllowedLanguages, so
             // lookup continues. ToString lets a non-string registry value be compared as text.

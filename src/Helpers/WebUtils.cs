@@ -74,8 +74,8 @@ namespace MelvaRa.Helpers
             catch (Exception exception)
             {
                 // A cancellation wrapped in another exception is treated as a timeout and reported
-                // without a message box.
-                if (!(exception.InnerException is TaskCanceledException))
+                // without a message box; so is any exception in silent mode.
+                if (!(exception.InnerException is TaskCanceledException) && !MessageUtils.IsSilentMode)
                     MessageBox.Show(exception.Message + Environment.NewLine + exception.StackTrace);
                 return new Tuple<bool, string>(false, exception.Message);
             }

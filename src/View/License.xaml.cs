@@ -41,13 +41,13 @@ namespace MelvaRa.View
 
             try
             {
-                var httpClientHandler = new HttpClientHandler();
+                using var httpClientHandler = new HttpClientHandler();
                 Proxy.SetProxy(httpClientHandler, context, false);
 
-                var client = new HttpClient(httpClientHandler);
+                using var client = new HttpClient(httpClientHandler);
                 // The file name uses the full LangName, while the fallback link keeps only its
                 // part before the first hyphen.
-                var stream = await client.GetStreamAsync(
+                using var stream = await client.GetStreamAsync(
                     $"https://vendor.example/Downloads/PublicOffer/{Langs.LangName}.rtf");
 
                 var rng = new TextRange(RichTextBox.Document.ContentStart, RichTextBox.Document.ContentEnd);

@@ -342,7 +342,13 @@ namespace MelvaRa.ViewModels
                 }
 
                 // =============================== ПРОВЕРКА НА ТО, ЧТО НУЖНО ОБНОВИТЬ ПРИЛОЖЕНИЕ
-                if (await HasNewVersionAsync())
+                var hasNewVersion = await HasNewVersionAsync();
+                if (hasNewVersion == null)
+                {
+                    return;
+                }
+
+                if (hasNewVersion == true)
                 {
                     IsEnableAllControls = true;
                     MainProgressVisibility = Visibility.Hidden;
@@ -456,7 +462,7 @@ namespace MelvaRa.ViewModels
             ControlSetter.SetControl(PageControl.End, this);
         }
 
-        private async Task<bool> HasNewVersionAsync()
+        private async Task<bool?> HasNewVersionAsync()
         {
             try
             {
@@ -476,7 +482,9 @@ namespace MelvaRa.ViewModels
             }
             catch (Exception ex)
             {
+                // null - no answer from the server: the no-connection page stays
                 ShowNoConnectionPage(ex.Message);
+                return null;
             }
 
             return false;
@@ -1202,7 +1210,7 @@ namespace MelvaRa.ViewModels
                 var autocadVersions = ProductStorage.GetExternalVersions("autocad").ToList();
                 var revitVersions = ProductStorage.GetExternalVersions("revit").ToList();
                 var rengaVersions = ProductStorage.GetExternalVersions("renga").ToList();
-                ProductStorage.GetExternalVersions("nanocad").ToList();
+                var nanocadVersions = ProductStorage.GetExternalVersions("nanocad").ToList();
 
                 // только плагины для установленных продуктов (с учётом версий)
                 // заполняем для каждого плагина версию продукта, которая есть в списке указанных для плагина
@@ -1222,7 +1230,9 @@ namespace MelvaRa.ViewModels
                             pluginDto.ProductFor == MelvaRa.Web.Dto.Enums.ProductFor.Revit &&
                                  revitVersions.Contains(availPrdVersion) ||
                             pluginDto.ProductFor == MelvaRa.Web.Dto.Enums.ProductFor.Renga &&
-                                 ProductHelpers.IsPluginVersionMatchProductVersion(availPrdVersion, rengaVersions, "renga"))
+                                 ProductHelpers.IsPluginVersionMatchProductVersion(availPrdVersion, rengaVersions, "renga") ||
+                            pluginDto.ProductFor == MelvaRa.Web.Dto.Enums.ProductFor.nanoCAD &&
+                                 nanocadVersions.Contains(availPrdVersion))
                         {
                             string installationFileName =
                                 $"{pluginDto.Name}_{availPrdVersion}_{pluginDto.Version}.mpif";
@@ -1323,7 +1333,7 @@ namespace MelvaRa.ViewModels
                     {
                         ProgressValue += 1;
                         ProgressText = $"{Langs.GetLangValue("p2")}: {ProgressValue}/{Plugins.Count}";
-                        if (!ExtractFiles(plugin.Stream, InstallationFolder, false, false))
+                        if (plugin.Stream == null || !ExtractFiles(plugin.Stream, InstallationFolder, false, false))
                         {
                             notExtracted++;
                         }
@@ -1555,6 +1565,11 @@ namespace MelvaRa.ViewModels
                 {
                     ExtractToDirectory(zipArchive, extractTo, showProgress);
                 }
+            }
+            catch (Exception exception)
+            {
+                MessageUtils.ShowException(exception);
+                return false;
             }
             finally
             {
@@ -1945,7 +1960,7 @@ namespace MelvaRa.ViewModels
         {
             foreach (string curkeyname in key.GetSubKeyNames())
             {
-                RegistryKey ckey = key.CreateSubKey(curkeyname);
+                using RegistryKey ckey = key.CreateSubKey(curkeyname);
                 if (ckey != null)
                 {
                     if (curkeyname == "LanleTro")
@@ -2327,7 +2342,7 @@ namespace MelvaRa.ViewModels
                 ProgressText = Langs.GetLangValue("p7");
                 if (File.Exists(autoUpdater))
                 {
-                    var key = Registry.CurrentUser.OpenSubKey(
+                    using var key = Registry.CurrentUser.OpenSubKey(
                         "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
                     key?.SetValue("LanleTroAutoUpdater", autoUpdater);
                 }
@@ -2586,7 +2601,7 @@ namespace MelvaRa.ViewModels
                 try
                 {
                     var hklm = Registry.LocalMachine;
-                    var key = hklm.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall", true);
+                    using var key = hklm.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall", true);
                     key?.DeleteSubKey("LanleTro", false);
                 }
                 catch
@@ -2598,11 +2613,11 @@ namespace MelvaRa.ViewModels
                 try
                 {
                     var hkcu = Registry.CurrentUser;
-                    var keyC = hkcu.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall", true);
+                    using var keyC = hkcu.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall", true);
                     keyC?.DeleteSubKey("LanleTro for AutoCAD and Revit", false);
 
                     var hklm = Registry.LocalMachine;
-                    var keyM = hklm.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall", true);
+                    using var keyM = hklm.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall", true);
                     keyM?.DeleteSubKey("LanleTro for AutoCAD and Revit", false);
                 }
                 catch
